@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Unity's part for the start's one scene: inspector values, Awake, and the main thread until
-/// GBNHZinit's load listener is called.
+/// Unity's part for the start's one scene: inspector values, Awake, the main thread until
+/// CLOUD_LOADED fires, then a load listener added late, which gets the stored result.
 /// </summary>
 public static class Scene
 {
@@ -17,7 +17,7 @@ public static class Scene
     static public Button crosspromo;
 
     /// <summary>
-    /// False when the load listener is not called within the timeout.
+    /// False when CLOUD_LOADED does not fire within the timeout.
     /// </summary>
     static public bool Load(string booksFolder, string bundleIdentifier, TimeSpan timeout)
     {
@@ -25,7 +25,6 @@ public static class Scene
         EVLATO.LANRIDORCloud.LANRIDORCloud.bookUrlFormat = new Uri(Path.GetFullPath(booksFolder) + "/").AbsoluteUri + "{0}.json";
         var mainThread = MainThread.Start();
         LANRIDOREventManager.StartListening(LANRIDOREvent.CLOUD_LOADED, () => cloudLoaded++);
-        GBNHZinit.AddOnLoadListener(success => loadResult = success);
 
         var init = new GameObject("GBNHZinit").AddComponent<GBNHZinit>();
         Inspector.Set(init, "sceneIndexesWithInterval",
@@ -41,7 +40,9 @@ public static class Scene
 
         show.gameObject.SendMessage("Awake");
         init.gameObject.SendMessage("Awake");
-        return mainThread.RunUntil(() => loadResult != null, timeout);
+        bool answered = mainThread.RunUntil(() => cloudLoaded > 0, timeout);
+        GBNHZinit.AddOnLoadListener(success => loadResult = success);
+        return answered;
     }
 
     /// <summary>

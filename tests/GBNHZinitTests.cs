@@ -5,6 +5,8 @@ using LANRIDORScripts;
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +14,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// GBNHZinit loads once a process, so its tests share this one load of the sample books.
+/// GBNHZinit loads once a process (outside FreshGame), so its tests share this one load of the sample
+/// books, which no listener awaits.
 /// </summary>
 public class SampleLoad
 {
@@ -73,6 +76,32 @@ public class GBNHZinitTests : IClassFixture<SampleLoad>
         Assert.Equal(30, parser.enemyUpgrades[1].health);
         Assert.Equal("Rooftop", parser.arenas[1].name);
         Assert.Equal(1.5f, parser.miscellaneous[1].value);
+    }
+}
+
+/// <summary>
+/// A fresh copy of the game and its start, whose static state is as when a game starts.
+/// </summary>
+public class FreshGame : AssemblyLoadContext
+{
+    protected override Assembly Load(AssemblyName name)
+    {
+        return name.Name == "Game" || name.Name == "Example" ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+    }
+}
+
+public class OnLoadListenerTests
+{
+    [Fact]
+    public void AListenerAddedBeforeTheLoadIsToldWhenItEnds()
+    {
+        var game = new FreshGame();
+        bool? result = null;
+        game.LoadFromAssemblyName(new AssemblyName("Game")).GetType("EVLATO.GBNHZinit").GetMethod("AddOnLoadListener")
+            .Invoke(null, new object[] { (Action<bool>)(success => result = success) });
+        game.LoadFromAssemblyName(new AssemblyName("Example")).GetType("Scene").GetMethod("Load")
+            .Invoke(null, new object[] { Path.Combine(AppContext.BaseDirectory, "books"), "com.example.fighter", TimeSpan.FromSeconds(30) });
+        Assert.True(result);
     }
 }
 

@@ -251,10 +251,11 @@ namespace EVLATO
             loadCount--;
             // isSuccess comes only from the main params fetch. A failed ads fetch does not change
             // it.
-            if(loadCount <= 0 && cbOnLoad != null)
+            if(loadCount <= 0)
             {
                 isLoaded = true;
-                cbOnLoad(isSuccess);
+                if (cbOnLoad != null)
+                    cbOnLoad(isSuccess);
             }
 
             // The event fires once all fetches are done, even when no listener is registered.
