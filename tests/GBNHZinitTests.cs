@@ -15,7 +15,7 @@ using Xunit;
 
 /// <summary>
 /// GBNHZinit loads once a process (outside FreshGame), so its tests share this one load of the sample
-/// books, which no listener awaits.
+/// books, which no load listener awaits.
 /// </summary>
 public class SampleLoad
 {
