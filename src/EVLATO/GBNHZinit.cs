@@ -1,4 +1,3 @@
-using EVLATO;
 using EVLATO.LANRIDORCloud;
 using LANRIDORScripts;
 using Heyzap;
