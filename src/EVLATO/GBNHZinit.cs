@@ -274,9 +274,7 @@ namespace EVLATO
                 }
                 else
                 {
-                    // This local hides the adFields field. UpdateAdsData merges it into the field.
-                    var adFields = LANRIDORCloud.LANRIDORCloud.ReadSheet<FieldAds>(cloudAdsId, "ads");            
-                    UpdateAdsData(adFields);
+                    UpdateAdsData(LANRIDORCloud.LANRIDORCloud.ReadSheet<FieldAds>(cloudAdsId, "ads"));
                     Debug.Log("<b><color=blue>" + "Таблица рекламы загружена" + "</color></b>");
                 }
 
