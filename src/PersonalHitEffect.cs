@@ -28,8 +28,8 @@ public class PersonalHitEffect : MonoBehaviour {
         {
             if (UFE.config.player1Character == player)
             {
-                var p2Character = UFE.config.player2Character.characterPrefab.GetComponent<PersonalHitEffect>().myType;
-                if (myType == p2Character)
+                var p2Type = UFE.config.player2Character.characterPrefab.GetComponent<PersonalHitEffect>().myType;
+                if (myType == p2Type)
                 {
                     ApplyMyHitEffect(strokeHitBox);
                 }
@@ -37,8 +37,8 @@ public class PersonalHitEffect : MonoBehaviour {
             }
             else
             {
-                var p1Character = UFE.config.player1Character.characterPrefab.GetComponent<PersonalHitEffect>().myType;
-                if (myType == p1Character)
+                var p1Type = UFE.config.player1Character.characterPrefab.GetComponent<PersonalHitEffect>().myType;
+                if (myType == p1Type)
                 {
                     ApplyMyHitEffect(strokeHitBox);
                 }
